@@ -1,0 +1,16 @@
+namespace App.Windowing.Metrics
+{
+    using System.Runtime.CompilerServices;
+
+    /// <summary>
+    /// Both halves are unsigned 16-bit, so each ranges from 0 to 65535.
+    /// </summary>
+    internal struct ShortPair
+    {
+        public ushort Major;
+        public ushort Minor;
+        static ShortPair()
+        {
+        }
+    }
+}
