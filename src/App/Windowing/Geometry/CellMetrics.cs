@@ -1,7 +1,5 @@
 namespace App.Windowing.Geometry
 {
-    using System.Runtime.CompilerServices;
-
     /// <summary>
     /// Metric fields are signed 16-bit and allow negative values, while Id is unsigned.
     /// </summary>
@@ -14,8 +12,5 @@ namespace App.Windowing.Geometry
         public short Descent;
         public short Advance;
         public short Bearing;
-        static CellMetrics()
-        {
-        }
     }
 }

@@ -23,9 +23,6 @@ namespace App.Windowing.Layouts
         public uint Stamp;
         public ushort Index;
         public ushort Reserved;
-        static WindowInfo()
-        {
-        }
 
         /// <summary>
         /// Size=520 reserves 520 bytes, which is room for 260 UTF-16 chars, but only the first char
@@ -35,9 +32,6 @@ namespace App.Windowing.Layouts
         public struct NameBuffer
         {
             public char Letter;
-            static NameBuffer()
-            {
-            }
         }
     }
 }

@@ -1,7 +1,5 @@
 namespace App.Windowing.Metrics
 {
-    using System.Runtime.CompilerServices;
-
     /// <summary>
     /// Both halves are unsigned 16-bit, so each ranges from 0 to 65535.
     /// </summary>
@@ -9,8 +7,5 @@ namespace App.Windowing.Metrics
     {
         public ushort Major;
         public ushort Minor;
-        static ShortPair()
-        {
-        }
     }
 }

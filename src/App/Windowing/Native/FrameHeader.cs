@@ -10,8 +10,5 @@ namespace App.Windowing.Native
         public uint Right;
         public uint Bottom;
         public uint Flags;
-        static FrameHeader()
-        {
-        }
     }
 }

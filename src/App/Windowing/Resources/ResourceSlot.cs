@@ -7,8 +7,5 @@ namespace App.Windowing.Resources
     {
         public App.Windowing.Handles.ResourceHandle Handle;
         public uint Id;
-        static ResourceSlot()
-        {
-        }
     }
 }
