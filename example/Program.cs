@@ -13,7 +13,7 @@ static class Program
 	static void Main( string[] args )
 	{
 		string cacheDirectory = Path.Combine( Path.GetTempPath(), "EngineExampleCache" );
-		EngineApp.Start( IntPtr.Zero, new WebPlayerVersion( 1, 4, 0, 0 ), AppContext.BaseDirectory, "", "example", cacheDirectory );
+		EngineApp.Start( IntPtr.Zero, WebPlayerBridgeClass.RequiredWebPlayerVersion, AppContext.BaseDirectory, "", "example", cacheDirectory );
 
 		foreach( string url in args )
 		{

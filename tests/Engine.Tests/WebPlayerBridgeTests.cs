@@ -18,7 +18,7 @@ public class WebPlayerBridgeTests : IDisposable
 	{
 		cacheDirectory = Path.Combine( directory, "cache" );
 		Directory.CreateDirectory( directory );
-		EngineApp.Start( IntPtr.Zero, new WebPlayerVersion( 1, 4, 0, 0 ), AppContext.BaseDirectory, "", "tests", cacheDirectory );
+		EngineApp.Start( IntPtr.Zero, WebPlayerBridgeClass.RequiredWebPlayerVersion, AppContext.BaseDirectory, "", "tests", cacheDirectory );
 		bridge = EngineApp.Instance.WebPlayerBridge;
 	}
 
